@@ -112,7 +112,8 @@ namespace UnityEngine
             return copy;
         }
 
-        public static void Destroy(GameObject gameObject) {
+        public static void Destroy(GameObject gameObject) {  // the object and its children leave the world
+            foreach (Transform child in gameObject.transform.children.ToList()) Destroy(child.gameObject);
             gameObject.transform.SetParent(null);
             gameObject.active = false;
             UnityStandIn.objects.Remove(gameObject);

@@ -297,9 +297,10 @@ public class GamePlayController : MonoBehaviour
                 // levelGameObjet is 0-based while levels are 1-based, hence _s-1; it must be read
                 // before currentLevel is advanced.
                 levelGameObjet[_s-1].GetComponent<LevelScr>().SetState(1);
-                currentLevel++;
-                // Loads the next level's picture for the preview; at level 100 this looks for a
-                // texture numbered 101.
+                // After the last level the next one is level 1 again, as there are only countLevels
+                // numbered textures.
+                currentLevel = currentLevel % countLevels + 1;
+                // Loads the next level's picture for the preview.
                 imagez.texture = Resources.Load<Texture2D>(stringPath + currentLevel.ToString());//change image if win
                     panel.SetActive(true);
                     foreach(GameObject g in fixedPieces ){
@@ -345,6 +346,7 @@ public class GamePlayController : MonoBehaviour
 	
     public GameObject levelScroll;
 	private bool loadLevel;//to load var once time
+    private int showLevelsRun;//number of the newest _ShowLevels run
     private bool loadCompletions;
     private GameObject go;//levels
     public Text completion;//completion
@@ -388,11 +390,16 @@ public class GamePlayController : MonoBehaviour
     /// <summary>
     /// Builds the 100 level buttons once, one per frame; later calls reuse them from levelGameObjet
     /// and only refresh their saved state.
+    /// A newer run stops an older one that is still going.
     /// </summary>
     private IEnumerator _ShowLevels(){//create level button
+        int _run = ++showLevelsRun;
+        if (!loadCompletions) {
+            completionNumber = 0;//count again from the first level
+        }
 
 		for (int i = 0;i<countLevels;i++){//countLevels is number of levels,100 levels
-			if (!loadLevel) {
+			if (!loadLevel && i == levelGameObjet.Count) {//not built yet
 				go = Instantiate (levelPrefab, levelsTransform);//instantiate level
 				Texture2D _sprites = Resources.Load<Texture2D> (stringPath + (i + 1).ToString ());//get sprite
 				go.transform.GetChild (0).GetComponent<RawImage> ().texture = _sprites;//set sprite
@@ -422,6 +429,9 @@ public class GamePlayController : MonoBehaviour
 				go.GetComponent<LevelScr>().check.SetActive (false);
 			}
 			yield return null;	
+            if (_run != showLevelsRun) {
+                yield break;
+            }
 		}
 
         if (!loadCompletions) {

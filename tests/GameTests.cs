@@ -124,6 +124,14 @@ public class GameTests
         Assert.Equal("2", host.game.resultIg.texture.name);
         Assert.Equal(9, host.game.allPieces.Count);
         Assert.True(host.game.Playing);
+        host.Run("home");
+        host.Run("level 100");
+        Solve();
+        Assert.Equal("1", host.game.imagez.texture.name);   // after the last level comes the first
+        host.Run("view");
+        host.Run("next");
+        Assert.Equal("1", host.game.resultIg.texture.name);
+        Assert.Equal(9, host.game.allPieces.Count);
     }
 
     [Fact]

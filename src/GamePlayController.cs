@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
-using System.Text;
 
 /// <summary>
 /// Owns the home, level and play panels and runs the drag-and-swap puzzle; static obj and rateSplit
@@ -41,7 +40,7 @@ public class GamePlayController : MonoBehaviour
     public bool allowTouch = true;	          //if true you can touch
 	
 	void Awake(){
-		stringPath = new StringBuilder ("Sprites/").ToString();	//assign folder resource path
+		stringPath = "Sprites/";	//assign folder resource path
 		// Completion percent divides by this, so it must match the number of numbered textures
 		// under Resources/Sprites.
 		countLevels = 100;//max number of levels = 100

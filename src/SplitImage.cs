@@ -13,8 +13,8 @@ public class SplitImage : MonoBehaviour {
     public List<Texture2D> Split(Texture2D image) {
          int _n = GamePlayController.rateSplit;   //rate of splition sprite 
 		// Grid area of 420x280 pixels, e.g. 140x93 per tile for a 3x3 grid.
-		int _width =(int)(255 + 165)/_n;//size of pixel of which split from sprite
-		int _height = (int)(5f + 275f)/_n;
+		int _width = 420 / _n;//size of pixel of which split from sprite
+		int _height = 280 / _n;
 
        int _count = 0;//to set name for those sprite
 		for (int y = 0; y < _n; y++) {

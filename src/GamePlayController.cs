@@ -112,9 +112,7 @@ public class GamePlayController : MonoBehaviour
 	// Use this for initialization
 	void Start () {
        
-        int _tp = PlayerPrefs.GetInt("typeofads", 0);//get typeofads
-
-        GDPRConsent.typeofads = _tp;
+        GDPRConsent.typeofads = PlayerPrefs.GetInt("typeofads", 0);//get typeofads
 
         //show GDPR consent the first time
         int _showGdpr = PlayerPrefs.GetInt("showGdpr");
@@ -181,7 +179,7 @@ public class GamePlayController : MonoBehaviour
         filter.layerMask = 32;//filter to all pieces layerMask
         // At most three overlapping colliders are collected; any more are ignored.
         Collider2D[] target = new Collider2D[3];
-        int numbers = obj.GetComponent<BoxCollider2D>().OverlapCollider(filter, target);//check all colliders by collider target
+        obj.GetComponent<BoxCollider2D>().OverlapCollider(filter, target);//check all colliders by collider target
         List<Collider2D> collider =new List<Collider2D>();
         foreach (Collider2D c in target)
         {
@@ -292,10 +290,9 @@ public class GamePlayController : MonoBehaviour
                     PlayerPrefs.SetInt(currentLevel.ToString() + "_" + rateSplit, 1);//set win for this level
                     PlayerPrefs.Save();
                 }
-                int _s = currentLevel;
-                // levelGameObjet is 0-based while levels are 1-based, hence _s-1; it must be read
-                // before currentLevel is advanced.
-                levelGameObjet[_s-1].GetComponent<LevelScr>().SetState(1);
+                // levelGameObjet is 0-based while levels are 1-based, hence currentLevel-1; it must be
+                // read before currentLevel is advanced.
+                levelGameObjet[currentLevel-1].GetComponent<LevelScr>().SetState(1);
                 // After the last level the next one is level 1 again, as there are only countLevels
                 // numbered textures.
                 currentLevel = currentLevel % countLevels + 1;
@@ -610,10 +607,9 @@ public class GamePlayController : MonoBehaviour
         }
         else
         {//if not,swap piece
-            int _i = objNumber - 1;
             // obj stays set with subObj as its target, so the next touch-up swaps it straight into
             // the right slot.
-            subObj = allPieces[_i];
+            subObj = allPieces[objNumber - 1];
             obj.GetComponent<BoxCollider2D>().enabled = false;
             obj.layer = 2;
             obj.GetComponent<RawImage>().raycastTarget = false;

@@ -39,7 +39,7 @@ public class GameTests
         return output;
     }
 
-    // The jobs
+    // What a player does, one button or key at a time
 
     [Fact]
     public void StartShowsConsentOnTheFirstStartOnlyAndRequestsAds() {
@@ -179,7 +179,7 @@ public class GameTests
         Assert.Contains("open market://details?id=com.example.game.sm3", host.Run("game GoSM3"));
     }
 
-    // The rules the jobs rest on
+    // The rules underneath: progress, tiles, drops, hints, magnifiers, stars and Escape
 
     [Fact]
     public void ProgressIsKeptPerLevelAndGridSizeAndCountedOnce() {

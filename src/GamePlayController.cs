@@ -454,7 +454,7 @@ public class GamePlayController : MonoBehaviour
 		// an uneven split leaves a thin strip.
 		float _sizeX = 420 / rateSplit;//420 is width of panel split piece
 		float _sizeY = 280 / rateSplit; //280 is height of panel split piece
-		Texture2D _t = Resources.Load<Texture2D>("Sprites/"+currentLevel);//set texture 
+		Texture2D _t = Resources.Load<Texture2D>(stringPath+currentLevel);//set texture 
         resultIg.texture = _t;//set result image
 
         List<Texture2D> _images = splitImage.Split(_t);//split the sprites
@@ -505,7 +505,7 @@ public class GamePlayController : MonoBehaviour
         float _sizeX = 420 / rateSplit;//420 is width of panel split piece
         float _sizeY = 280 / rateSplit; //280 is height of panel split piece
 
-        Texture2D _t = Resources.Load<Texture2D>("Sprites/" + currentLevel);//set texture 
+        Texture2D _t = Resources.Load<Texture2D>(stringPath + currentLevel);//set texture 
         resultIg.texture = _t;//set result image
 
         List<Texture2D> _images = splitImage.Split(_t);
